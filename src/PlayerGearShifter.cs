@@ -35,8 +35,8 @@ public class PlayerGearShifter : MonoBehaviour, IGearShifter
 
     private void Awake()
     {
-        // The 10x10 grid is built with the serialized gearCount, because Awake runs before the
-        // injected Construct overwrites it from the race config.
+        // The 10x10 grid is built with the race config's numberOfGears: the scene's context runs
+        // the injected Construct, which sets gearCount, before any Awake of the scene.
         CurrentGraph = ShiftPatternGenerator.GenerateComplete(10, 10, gearCount, true);
         // Ratios fall geometrically from gear 0: gear 1 is 6.4, gear 2 is 5.12, gear 6 is about
         // 2.10; the array holds gearCount + 1 entries.

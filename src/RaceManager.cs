@@ -14,6 +14,7 @@ public class RaceManager : MonoBehaviour
     private async void Start()
     {
         _currentRaceConfig = _gameManager.GetCurrentRaceConfig();
+        _enemyCar.acceleration = _currentRaceConfig.enemyAcceleration;
         
         // Fixed delay before the cars can move, presumably timed to the start-light animation.
         await Awaitable.WaitForSecondsAsync(7.4f);

@@ -1,4 +1,3 @@
-using ShiftingRace.Interfaces;
 using UnityEngine;
 using Zenject;
 

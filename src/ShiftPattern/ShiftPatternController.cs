@@ -107,5 +107,26 @@ namespace ShiftPattern
             float y = (graph.rows / 2f - cell.row) * cellSize;
             return transform.position + new Vector3(x, y, 0);
         }
+
+        private void OnDrawGizmos()
+        {
+            if (graph == null) return;
+
+            // Each corridor is one step along a row or a column, drawn as a bar corridorWidth wide.
+            Gizmos.color = corridorColor;
+            foreach (var (a, b) in graph.GetEdges())
+            {
+                Vector3 from = CellToWorld(a), to = CellToWorld(b);
+                Gizmos.DrawCube((from + to) * 0.5f, new Vector3(Mathf.Abs(to.x - from.x) + corridorWidth,
+                    Mathf.Abs(to.y - from.y) + corridorWidth, corridorWidth));
+            }
+
+            foreach (var cell in graph.occupied)
+            {
+                bool isNode = graph.IsCenter(cell) || graph.HasLabel(cell);
+                Gizmos.color = graph.IsCenter(cell) ? centerColor : graph.HasLabel(cell) ? gearColor : junctionColor;
+                Gizmos.DrawSphere(CellToWorld(cell), isNode ? nodeRadius : junctionRadius);
+            }
+        }
     }
 }
