@@ -259,6 +259,7 @@ namespace UnityEngine
 
             var component = (Component)Activator.CreateInstance(type, true);
             component.gameObject = this;
+            component.order = type.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
             foreach (var field in Engine.Fields(type))
                 if (typeof(UnityEventBase).IsAssignableFrom(field.FieldType) && field.GetValue(component) == null
                     && (field.IsPublic || field.IsDefined(typeof(SerializeField))))
@@ -285,6 +286,7 @@ namespace UnityEngine
     public class Component : Object
     {
         internal bool awake, started;
+        internal int order;
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
@@ -520,7 +522,7 @@ namespace UnityEngine
             foreach (var scene in LoadedScenes.Where(s => !s.active && s.op.allowSceneActivation).ToList())
                 Activate(scene);
             Frame++;
-            var live = AllObjects.SelectMany(o => o.components).Where(Live).OrderBy(Order).ToList();
+            var live = AllObjects.SelectMany(o => o.components).Where(Live).OrderBy(c => c.order).ToList();
             foreach (var c in live.Where(c => !c.started && Live(c)))
             {
                 c.started = true;
@@ -578,7 +580,7 @@ namespace UnityEngine
         /// <summary>Awake for what has not yet had it, in execution order.</summary>
         internal static void Wake(GameObject o)
         {
-            foreach (var c in o.GetComponentsInChildren<Component>().Where(c => !c.awake && Live(c)).OrderBy(Order).ToList())
+            foreach (var c in o.GetComponentsInChildren<Component>().Where(c => !c.awake && Live(c)).OrderBy(c => c.order).ToList())
             {
                 c.awake = true;
                 Call(c, "Awake");
@@ -608,8 +610,6 @@ namespace UnityEngine
 
         private static bool Live(Component c) => c && c.gameObject.scene.active && c.gameObject.activeInHierarchy
                                                  && (c is not Behaviour b || b.enabled);
-
-        private static int Order(Component c) => c.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
 
         private static void Each(List<Component> live, string message)
         {
