@@ -56,19 +56,23 @@ public class PlayerCar : MonoBehaviour
     private float _freeRPM; // Virtual RPM used when clutch is disengaged
 
     private IGearShifter _gearShifter;
+    private InputActionAsset _inputActionMap;
+    private Action<InputAction.CallbackContext> _gasOn, _gasOff, _clutchOn, _clutchOff;
 
     [Inject]
     public void Construct(InputActionAsset inputActionMap, IGearShifter gearShifter)
     {
         _gearShifter = gearShifter;
+        _inputActionMap = inputActionMap;
 
-        // The lambdas below are never unsubscribed, so they live as long as the input asset does.
-        inputActionMap.FindAction("Accelerate").performed += _ =>
+        // The lambdas below are kept so that OnDestroy can take them off the input asset, which
+        // outlives the race scene.
+        inputActionMap.FindAction("Accelerate").performed += _gasOn = _ =>
             _gasPressed = true;
-        inputActionMap.FindAction("Accelerate").canceled += _ =>
+        inputActionMap.FindAction("Accelerate").canceled += _gasOff = _ =>
             _gasPressed = false;
 
-        inputActionMap.FindAction("Clutch").performed += _ =>
+        inputActionMap.FindAction("Clutch").performed += _clutchOn = _ =>
         {
             _freeRPM = rpm;
             
@@ -77,13 +81,21 @@ public class PlayerCar : MonoBehaviour
             
         };
 
-        inputActionMap.FindAction("Clutch").canceled += _ =>
+        inputActionMap.FindAction("Clutch").canceled += _clutchOff = _ =>
         {
             EngageClutch();
             _gearShifter.ClutchReleased();
         };
 
         _gearShifter.OnGearShift += OnGearShifted;
+    }
+
+    private void OnDestroy()
+    {
+        _inputActionMap.FindAction("Accelerate").performed -= _gasOn;
+        _inputActionMap.FindAction("Accelerate").canceled -= _gasOff;
+        _inputActionMap.FindAction("Clutch").performed -= _clutchOn;
+        _inputActionMap.FindAction("Clutch").canceled -= _clutchOff;
     }
     
     // RPM helpers

@@ -33,6 +33,8 @@ public class PlayerGearShifter : MonoBehaviour, IGearShifter
     [SerializeField]
     private Animator shifterAnimator;
 
+    private InputActionAsset _inputActionMap;
+
     private void Awake()
     {
         // The 10x10 grid is built with the race config's numberOfGears: the scene's context runs
@@ -50,10 +52,18 @@ public class PlayerGearShifter : MonoBehaviour, IGearShifter
     public void Construct(GameManager gameManager, InputActionAsset inputActionMap)
     {
         gearCount = gameManager.GetCurrentRaceConfig().numberOfGears;
+        _inputActionMap = inputActionMap;
         // The same handler serves performed and canceled; a canceled read is zero and returns
         // early below.
         inputActionMap.FindActionMap("Player").FindAction("Move").performed += ShifterMoveInput;
         inputActionMap.FindActionMap("Player").FindAction("Move").canceled += ShifterMoveInput;
+    }
+
+    // The input asset outlives the race scene, so the handler leaves it with this shifter.
+    private void OnDestroy()
+    {
+        _inputActionMap.FindActionMap("Player").FindAction("Move").performed -= ShifterMoveInput;
+        _inputActionMap.FindActionMap("Player").FindAction("Move").canceled -= ShifterMoveInput;
     }
     
     public void ShifterMoveInput(InputAction.CallbackContext context)

@@ -602,8 +602,10 @@ namespace UnityEngine
             foreach (var root in scene.GetRootGameObjects()) Wake(root);
         }
 
+        /// <summary>OnDestroy for each component that had its Awake.</summary>
         private static void Destroy(GameObject o)
         {
+            foreach (var c in o.components.Where(c => c.awake)) Call(c, "OnDestroy");
             o.destroyed = true;
             foreach (var c in o.components) c.destroyed = true;
         }

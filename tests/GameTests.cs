@@ -70,6 +70,7 @@ public class GameTests
         ToRace(1, next: 2);
         var car = Find<PlayerCar>();
         var enemy = Find<EnemyCar>();
+        var firstStick = Component<Animator>("GearShifter");
         Assert.True(enemy.raceBegun);
         Assert.False(car.forcedClutch);
 
@@ -85,6 +86,8 @@ public class GameTests
 
         Type("confirm", "wait 12.7");
         Assert.True(Find<EnemyCar>().raceBegun);
+        Type("clutch", "up");
+        Assert.Empty(firstStick.parameters);
     }
 
     [Fact]

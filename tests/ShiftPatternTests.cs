@@ -66,6 +66,9 @@ public class ShiftPatternTests
         Assert.Equal(Enumerable.Range(1, editor.targetGears), editor.graph.labels.Values.OrderBy(g => g));
         Game.Command("pattern Reset");
         Assert.Single(editor.graph.occupied);
+        editor.graph = null; // as a script reload leaves it in the editor
+        Game.Command("pattern Add Branch");
+        Assert.Equal(new[] { 1 }, editor.graph.labels.Values);
     }
 
     [Fact]

@@ -28,7 +28,8 @@ namespace ShiftPattern
         public Color corridorColor = new Color(0.5f, 0.5f, 0.5f);
 
         /// <summary>
-        /// Not serialized, so the graph is rebuilt in Awake instead of being saved with the scene.
+        /// Not serialized, so the graph is rebuilt in Awake, or by the first command after a script
+        /// reload in the editor, instead of being saved with the scene.
         /// </summary>
         [System.NonSerialized]
         public ShiftGraph graph;
@@ -57,6 +58,7 @@ namespace ShiftPattern
         [ContextMenu("Add Branch")]
         public void AddBranch()
         {
+            if (graph == null) Reset();
             // The snapshot is pushed even when growing fails, so one Undo may give back an
             // identical graph.
             _undoStack.Push(graph.Clone());
@@ -66,6 +68,7 @@ namespace ShiftPattern
         [ContextMenu("Add Long Branch")]
         public void AddLongBranch()
         {
+            if (graph == null) Reset();
             _undoStack.Push(graph.Clone());
             ShiftPatternGenerator.GrowLongBranch(graph, 3);
         }
@@ -73,6 +76,7 @@ namespace ShiftPattern
         [ContextMenu("Add 5 Branches")]
         public void Add5Branches()
         {
+            if (graph == null) Reset();
             _undoStack.Push(graph.Clone());
             ShiftPatternGenerator.GrowMultiple(graph, 5, longBranches: false);
         }
