@@ -56,23 +56,23 @@ public class PlayerCar : MonoBehaviour
     private float _freeRPM; // Virtual RPM used when clutch is disengaged
 
     private IGearShifter _gearShifter;
-    private InputActionAsset _inputActionMap;
+    private InputActionAsset _inputActionAsset;
     private Action<InputAction.CallbackContext> _gasOn, _gasOff, _clutchOn, _clutchOff;
 
     [Inject]
-    public void Construct(InputActionAsset inputActionMap, IGearShifter gearShifter)
+    public void Construct(InputActionAsset inputActionAsset, IGearShifter gearShifter)
     {
         _gearShifter = gearShifter;
-        _inputActionMap = inputActionMap;
+        _inputActionAsset = inputActionAsset;
 
         // The lambdas below are kept so that OnDestroy can take them off the input asset, which
         // outlives the race scene.
-        inputActionMap.FindAction("Accelerate").performed += _gasOn = _ =>
+        inputActionAsset.FindAction("Accelerate").performed += _gasOn = _ =>
             _gasPressed = true;
-        inputActionMap.FindAction("Accelerate").canceled += _gasOff = _ =>
+        inputActionAsset.FindAction("Accelerate").canceled += _gasOff = _ =>
             _gasPressed = false;
 
-        inputActionMap.FindAction("Clutch").performed += _clutchOn = _ =>
+        inputActionAsset.FindAction("Clutch").performed += _clutchOn = _ =>
         {
             _freeRPM = rpm;
             
@@ -81,7 +81,7 @@ public class PlayerCar : MonoBehaviour
             
         };
 
-        inputActionMap.FindAction("Clutch").canceled += _clutchOff = _ =>
+        inputActionAsset.FindAction("Clutch").canceled += _clutchOff = _ =>
         {
             EngageClutch();
             _gearShifter.ClutchReleased();
@@ -92,10 +92,10 @@ public class PlayerCar : MonoBehaviour
 
     private void OnDestroy()
     {
-        _inputActionMap.FindAction("Accelerate").performed -= _gasOn;
-        _inputActionMap.FindAction("Accelerate").canceled -= _gasOff;
-        _inputActionMap.FindAction("Clutch").performed -= _clutchOn;
-        _inputActionMap.FindAction("Clutch").canceled -= _clutchOff;
+        _inputActionAsset.FindAction("Accelerate").performed -= _gasOn;
+        _inputActionAsset.FindAction("Accelerate").canceled -= _gasOff;
+        _inputActionAsset.FindAction("Clutch").performed -= _clutchOn;
+        _inputActionAsset.FindAction("Clutch").canceled -= _clutchOff;
     }
     
     // RPM helpers

@@ -33,7 +33,7 @@ public class PlayerGearShifter : MonoBehaviour, IGearShifter
     [SerializeField]
     private Animator shifterAnimator;
 
-    private InputActionAsset _inputActionMap;
+    private InputActionAsset _inputActionAsset;
 
     private void Awake()
     {
@@ -49,21 +49,21 @@ public class PlayerGearShifter : MonoBehaviour, IGearShifter
     }
     
     [Inject]
-    public void Construct(GameManager gameManager, InputActionAsset inputActionMap)
+    public void Construct(GameManager gameManager, InputActionAsset inputActionAsset)
     {
         gearCount = gameManager.GetCurrentRaceConfig().numberOfGears;
-        _inputActionMap = inputActionMap;
+        _inputActionAsset = inputActionAsset;
         // The same handler serves performed and canceled; a canceled read is zero and returns
         // early below.
-        inputActionMap.FindActionMap("Player").FindAction("Move").performed += ShifterMoveInput;
-        inputActionMap.FindActionMap("Player").FindAction("Move").canceled += ShifterMoveInput;
+        inputActionAsset.FindActionMap("Player").FindAction("Move").performed += ShifterMoveInput;
+        inputActionAsset.FindActionMap("Player").FindAction("Move").canceled += ShifterMoveInput;
     }
 
     // The input asset outlives the race scene, so the handler leaves it with this shifter.
     private void OnDestroy()
     {
-        _inputActionMap.FindActionMap("Player").FindAction("Move").performed -= ShifterMoveInput;
-        _inputActionMap.FindActionMap("Player").FindAction("Move").canceled -= ShifterMoveInput;
+        _inputActionAsset.FindActionMap("Player").FindAction("Move").performed -= ShifterMoveInput;
+        _inputActionAsset.FindActionMap("Player").FindAction("Move").canceled -= ShifterMoveInput;
     }
     
     public void ShifterMoveInput(InputAction.CallbackContext context)
