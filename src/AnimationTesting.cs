@@ -17,6 +17,6 @@ public class AnimationTesting : MonoBehaviour
         animator.SetFloat("PlayerCarSpeed", _playerCar.speed/_playerCar.maxSpeed * 30);
         // The +3 offset matches the one RoadVisualsView adds, so an equal distance gives the same
         // animator value.
-        animator.SetFloat("OpponentCarDistance", (float)_enemyCar.distanceTraveled - _playerCar.distanceTravelled + 3);
+        animator.SetFloat("OpponentCarDistance", _enemyCar.distanceTraveled - _playerCar.distanceTravelled + 3);
     }
 }

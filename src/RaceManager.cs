@@ -25,7 +25,7 @@ public class RaceManager : MonoBehaviour
     private void Update()
     {
         // Road speed on the 0–30 scale; the gap is positive when the enemy is ahead.
-        _gameManager.UpdateRoad(_playerCar.speed/_playerCar.maxSpeed * 30, (float)_enemyCar.distanceTraveled - _playerCar.distanceTravelled);
+        _gameManager.UpdateRoad(_playerCar.speed/_playerCar.maxSpeed * 30, _enemyCar.distanceTraveled - _playerCar.distanceTravelled);
         
         // The player is checked first, so a tie in the same frame counts as a win.
         if(_playerCar.distanceTravelled >=  _currentRaceConfig.raceDistance)
