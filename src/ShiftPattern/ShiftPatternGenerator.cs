@@ -112,9 +112,6 @@ namespace ShiftPattern
 
             foreach (var source in candidates)
             {
-                // g is the same object as graph, not a copy. Segments added here stay in the graph
-                // even if a later segment cannot be built.
-                ShiftGraph g = graph;
                 Cell current = source;
                 bool built = false;
                 Cell finalEnd = default;
@@ -132,7 +129,7 @@ namespace ShiftPattern
                         // This gives a segment length of 1 or 2, because the upper bound is
                         // excluded.
                         int segLength = Random.Range(1, 3);
-                        List<Cell> seg = TryBuildPath(g, current, dir, segLength);
+                        List<Cell> seg = TryBuildPath(graph, current, dir, segLength);
                         if (seg == null || seg.Count == 0)
                         {
                             continue;
@@ -141,7 +138,7 @@ namespace ShiftPattern
                         Cell prev = current;
                         foreach (var cell in seg)
                         {
-                            g.AddEdge(prev, cell);
+                            graph.AddEdge(prev, cell);
                             prev = cell;
                         }
 
