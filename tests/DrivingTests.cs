@@ -7,7 +7,7 @@ using UnityEngine.Tilemaps;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 5–12: driving, shifting and what the race shows, and the rules under them.</summary>
+/// <summary>Driving, shifting and what the race shows, and the rules under them.</summary>
 public class DrivingTests
 {
     private static PlayerCar DriveInGear1(float seconds)

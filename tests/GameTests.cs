@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-/// <summary>Jobs 1–4: boot, the menu, starting a race, and the race's end.</summary>
+/// <summary>Boot, the menu, starting a race, and the race's end.</summary>
 public class GameTests
 {
     [Fact]
